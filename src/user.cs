@@ -401,8 +401,8 @@ public class user : MonoBehaviour {
             {
                 vec[j] = new Vector3(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, 0);
                 // Subtracting the step moves clockwise, which keeps the triangle winding facing
-                // the camera.
-                angle -= a;
+                // the camera; the last rim vertex keeps its angle, where the next sector starts.
+                if (j < vec.Length - 1) angle -= a;
             }
 
             int[] tri = new int[triangles * 3];

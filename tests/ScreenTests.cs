@@ -102,6 +102,7 @@ public class ScreenTests : IClassFixture<Server>
         Mesh[] sectors = Sectors(screen);
         Assert.Equal(new[] { 92, 272 }, sectors.Select(mesh => mesh.vertices.Length));
         Assert.Equal(new[] { 90, 270 }, sectors.Select(mesh => mesh.triangles.Length / 3));
+        Assert.Equal(sectors[0].vertices[91], sectors[1].vertices[1]);
         Assert.False(ModalWaitting.Instance().pWaitting.activeSelf);
     }
 
