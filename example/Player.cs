@@ -98,8 +98,9 @@ public static class Player
             case GameObject panel:
                 return (panel.activeSelf ? "shown" : "hidden") + string.Concat(panel.GetComponent<RectTransform>().children.Select(sector =>
                 {
-                    Vector3[] rim = sector.GetComponent<MeshFilter>().mesh.vertices;
-                    return "\n  sector: " + rim.Length + " vertices, " + sector.GetComponent<MeshFilter>().mesh.triangles.Length / 3 +
+                    Mesh mesh = sector.GetComponent<MeshFilter>().mesh;
+                    Vector3[] rim = mesh.vertices;
+                    return "\n  sector: " + rim.Length + " vertices, " + mesh.triangles.Length / 3 +
                         " triangles, colour " + sector.GetComponent<MeshRenderer>().material.color + ", rim " + rim[1] + " to " + rim[rim.Length - 1];
                 }));
             default:

@@ -72,6 +72,11 @@ public class ScreenTests : IClassFixture<Server>
             .Select(bar => MathF.Round(bar.GetComponent<RectTransform>().sizeDelta.x, 2)).ToArray();
     }
 
+    static bool[] Panels(user screen)
+    {
+        return new[] { screen.pUser, screen.pChart1, screen.pChart2 }.Select(panel => panel.activeSelf).ToArray();
+    }
+
     static Mesh[] Sectors(user screen)
     {
         return screen.pChart1Pie1.GetComponent<RectTransform>().children.Select(sector => sector.GetComponent<MeshFilter>().mesh).ToArray();
@@ -137,15 +142,15 @@ public class ScreenTests : IClassFixture<Server>
     {
         user screen = Open(1);
         Player.Click(screen, "bChart2");
-        Assert.Equal(new[] { false, false, true }, new[] { screen.pUser, screen.pChart1, screen.pChart2 }.Select(panel => panel.activeSelf));
+        Assert.Equal(new[] { false, false, true }, Panels(screen));
         Assert.Equal(new[] { "tabDisable", "tabDisable", "tabNormal" }, new[] { screen.bUser, screen.bChart1, screen.bChart2 }.Select(button => button.image.overrideSprite.name));
         Player.Click(screen, "bChart1");
-        Assert.Equal(new[] { false, true, false }, new[] { screen.pUser, screen.pChart1, screen.pChart2 }.Select(panel => panel.activeSelf));
+        Assert.Equal(new[] { false, true, false }, Panels(screen));
         screen.bChart1.image.overrideSprite = null;
         Player.Click(screen, "bChart1");
         Assert.Null(screen.bChart1.image.overrideSprite);
         Player.Click(screen, "bUser");
-        Assert.Equal(new[] { true, false, false }, new[] { screen.pUser, screen.pChart1, screen.pChart2 }.Select(panel => panel.activeSelf));
+        Assert.Equal(new[] { true, false, false }, Panels(screen));
         Assert.Equal("tabNormal", screen.bUser.image.overrideSprite.name);
     }
 
