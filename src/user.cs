@@ -445,6 +445,7 @@ public class user : MonoBehaviour {
         
         // Statistics are saved first so the following load reflects the latest session.
         WWW www = Global.SaveUserTotalStatistic();
+        yield return www;
 
         // Check for an error
         if (!string.IsNullOrEmpty(www.error))
@@ -452,10 +453,9 @@ public class user : MonoBehaviour {
 			Global.Log(www.error);
         }
         
-        yield return www;
         // A failed save is only logged; loading still proceeds.
         JSONNode SaveJson = JSON.Parse(www.text.Trim());
-        int error = SaveJson["error"].AsInt;
+        int error = SaveJson == null ? 1 : SaveJson["error"].AsInt;
         if (error != 0)
         {
             Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
@@ -471,6 +471,7 @@ public class user : MonoBehaviour {
 
         // Credentials travel in the request body as JSON.
         www = AppData.POST(url, jsonStr);
+        yield return www;
 
         // Check for an error
         if (!string.IsNullOrEmpty(www.error))
@@ -478,8 +479,6 @@ public class user : MonoBehaviour {
             modalWaitting.ClosePanel();
             yield break;
         }
-        
-        yield return www;
 
 		Global.Log("LoadUserData return : " + www.text.Trim());
 
@@ -491,7 +490,7 @@ public class user : MonoBehaviour {
         }
         JSONNode userDataJson = JSON.Parse(www.text.Trim());
 
-        error = userDataJson["error"].AsInt;
+        error = userDataJson == null ? 1 : userDataJson["error"].AsInt;
         if (error != 0)
         {
             modalWaitting.ClosePanel();

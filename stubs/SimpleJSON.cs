@@ -1,6 +1,7 @@
 // Stand-in for SimpleJSON, which NuGet does not serve: JSON.Parse, node["key"], AsInt and AsFloat,
-// handed on to System.Text.Json. A missing key, or an empty text, reads 0; numbers may come as
-// JSON numbers or as numeric strings.
+// handed on to System.Text.Json. Like the library, Parse gives null for an empty text, and here for
+// any text that isn't JSON; a missing key reads 0; numbers may come as JSON numbers or as numeric
+// strings.
 using System.Globalization;
 using System.Text.Json;
 
@@ -51,7 +52,14 @@ namespace SimpleJSON
     {
         public static JSONNode Parse(string text)
         {
-            return new JSONNode(text == string.Empty ? default : JsonDocument.Parse(text).RootElement);
+            try
+            {
+                return new JSONNode(JsonDocument.Parse(text).RootElement);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
     }
 }

@@ -16,7 +16,7 @@ using Xunit;
 
 /// <summary>
 /// Starts stubs/server.py with its sample data on a free port, points Global.Server at it and
-/// sends the other addresses through it as a proxy, as http_proxy does for the player.
+/// sends the addresses off this machine through it as a proxy, as http_proxy does for the player.
 /// </summary>
 public class Server : IDisposable
 {
@@ -31,7 +31,7 @@ public class Server : IDisposable
         string stubs = Path.Combine(AppContext.BaseDirectory, "../../../../stubs/");
         process = Process.Start("python3", new[] { stubs + "server.py", stubs + "users.json", stubs + "www", port.ToString() });
         Global.Server = "http://localhost:" + port + "/";
-        HttpClient.DefaultProxy = new WebProxy(Global.Server);
+        HttpClient.DefaultProxy = new WebProxy(Global.Server, true);
         for (int tries = 0; tries < 100; tries++)
         {
             try
