@@ -326,23 +326,23 @@ public class user : MonoBehaviour {
             {
                 classstudysec = class_study_sec / (float)MaxSec * 447;
             }
-            float usarvalidsec = 0;
+            float uservalidsec = 0;
             if (MaxSec != 0)
             {
-                usarvalidsec = valid_sec / (float)MaxSec * 447;
+                uservalidsec = valid_sec / (float)MaxSec * 447;
             }
-            float usarstudysec = 0;
+            float userstudysec = 0;
             if (MaxSec != 0)
             {
-                usarstudysec = study_sec / (float)MaxSec * 447;
+                userstudysec = study_sec / (float)MaxSec * 447;
             }
 
             iBar1School1.GetComponent<RectTransform>().sizeDelta = new Vector2(schoolvalidsec, 30);
             iBar1School2.GetComponent<RectTransform>().sizeDelta = new Vector2(schoolstudysec, 30);
             iBar1Class1.GetComponent<RectTransform>().sizeDelta = new Vector2(classvalidsec, 30);
             iBar1Class2.GetComponent<RectTransform>().sizeDelta = new Vector2(classstudysec, 30);
-            iBar1User1.GetComponent<RectTransform>().sizeDelta = new Vector2(usarvalidsec, 30);
-            iBar1User2.GetComponent<RectTransform>().sizeDelta = new Vector2(usarstudysec, 30);
+            iBar1User1.GetComponent<RectTransform>().sizeDelta = new Vector2(uservalidsec, 30);
+            iBar1User2.GetComponent<RectTransform>().sizeDelta = new Vector2(userstudysec, 30);
         }
     }
 
