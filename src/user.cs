@@ -360,9 +360,7 @@ public class user : MonoBehaviour {
         // second sector continues where the first ended.
         float angle = 30 * Mathf.Deg2Rad;
 
-        float total = 0;
-
-        total = value1 + value2;
+        float total = value1 + value2;
 
         List<float> values = new List<float>();
         values.Add(value1 / total * 360);
@@ -387,8 +385,8 @@ public class user : MonoBehaviour {
             Vector3[] vec = new Vector3[3 + triangles - 1];
             vec[0] = new Vector2(0, 0);
 
-            // 0.017453292 is π/180, so d is the sector's sweep in radians.
-            float d = 0.017453292f * values[i];
+            // d is the sector's sweep in radians.
+            float d = Mathf.Deg2Rad * values[i];
             float a = 0;
 
 			// A zero-degree sector keeps a = 0 to avoid dividing by zero; its single rim vertex
