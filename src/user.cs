@@ -404,14 +404,14 @@ public class user : MonoBehaviour {
             }
 
             int[] tri = new int[triangles * 3];
-            int _m = 1;
+            int rimVertex = 1;
             // Fan triangles: centre, rim vertex k, rim vertex k+1.
             for (int m = 0; m < tri.Length; m += 3)
             {
                 tri[m] = 0;
-                tri[m + 1] = _m;
-                tri[m + 2] = _m + 1;
-                ++_m;
+                tri[m + 1] = rimVertex;
+                tri[m + 2] = rimVertex + 1;
+                ++rimVertex;
             }
             mesh.vertices = vec;
             mesh.triangles = tri;
