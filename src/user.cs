@@ -177,7 +177,7 @@ public class user : MonoBehaviour {
         {
             bUser.image.overrideSprite = Resources.Load<Sprite>("user/tabDisable");
             bChart1.image.overrideSprite = Resources.Load<Sprite>("user/tabDisable");
-            bChart2.image.overrideSprite = Resources.Load<Sprite>("user/tabNormal"); ;
+            bChart2.image.overrideSprite = Resources.Load<Sprite>("user/tabNormal");
             tabIndex = 2;
             pUser.SetActive(false);
             pChart1.SetActive(false);
