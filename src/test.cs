@@ -65,9 +65,9 @@ public class test : MonoBehaviour {
 		
 	}
 	//获取本地音频
-	IEnumerator LoadAudioFromNet(string url)
+	IEnumerator LoadLocalAudio(string url)
 	{
-		// Loads from the Resources folder, not the network; the url argument is not read.
+		// Loads from the Resources folder; the url argument is not read.
 		aWord.clip = Resources.Load<AudioClip>("audio/bridget/char/a");       
 		aWord.Play();
 		yield break;
